@@ -89,8 +89,8 @@ namespace Pritara.SimpleHostMonitor.Desktop
                     HostFileLoader.Save(HostList);
                     break;
                 case "State":
-                    // State changes arrive from ping callbacks off the UI thread, so the sort
-                    // refresh is marshalled to the dispatcher.
+                    // Ping callbacks arrive on the UI thread, where this runs the sort refresh at
+                    // once; from any other thread it is marshalled to the dispatcher.
                     Dispatcher.Invoke(new Action(() =>
                     {
                         ListViewSorter.Refresh();
@@ -144,11 +144,15 @@ namespace Pritara.SimpleHostMonitor.Desktop
 
         private void OnTimerTick(object state)
         {
-            // Runs on the timer thread while the UI thread may add or remove hosts.
-            HostList.ForEach((item) =>
+            // Runs on the timer thread, so the list is walked on the UI thread, where hosts are
+            // added and removed. Pings started there also post their completions back to it.
+            Dispatcher.Invoke(new Action(() =>
             {
-                Pinger.Ping(item.Address, OnPingCompleted);
-            });
+                HostList.ForEach((item) =>
+                {
+                    Pinger.Ping(item.Address, OnPingCompleted);
+                });
+            }));
         }
 
         private void OnPingCompleted(object sender, PingCompletedEventArgs e)

@@ -36,12 +36,17 @@ namespace Pritara.SimpleHostMonitor.Desktop
 		public static readonly DependencyProperty IconProperty = DependencyProperty.Register("Icon", typeof(ImageSource), typeof(SystemTrayIcon));
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(SystemTrayIcon));
         /// <summary>
-        /// Registered under the name "MenuItems". The default list lives in the metadata, so every
-        /// SystemTrayIcon that sets no list of its own shares that single instance.
+        /// Registered under the name "MenuItems". The default list in the metadata is shared, so the
+        /// constructor gives each SystemTrayIcon a list of its own.
         /// </summary>
         public static readonly DependencyProperty FormsContextMenuProperty = DependencyProperty.Register("MenuItems", typeof(List<WinForms.MenuItem>), typeof(SystemTrayIcon), new PropertyMetadata(new List<WinForms.MenuItem>()));		
 
 		private WinForms.NotifyIcon _notifyIcon;
+
+		public SystemTrayIcon()
+		{
+			MenuItems = new List<WinForms.MenuItem>();
+		}
 
 		/// <summary>
 		/// Property values are copied to the NotifyIcon once here. No change callbacks are
@@ -231,8 +236,12 @@ namespace Pritara.SimpleHostMonitor.Desktop
 				return null;
 			
 			var iconUri = new Uri(icon.ToString());
-			var drawingIcon = new Icon(Application.GetResourceStream(iconUri).Stream);			
-			return drawingIcon;
+			// The Icon copies the stream's data, so the stream can be closed.
+			using (var iconStream = Application.GetResourceStream(iconUri).Stream)
+			{
+				var drawingIcon = new Icon(iconStream);
+				return drawingIcon;
+			}
 		}
 
 		private static bool FromVisibility(Visibility visibility)
