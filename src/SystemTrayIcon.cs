@@ -36,10 +36,10 @@ namespace Pritara.SimpleHostMonitor.Desktop
 		public static readonly DependencyProperty IconProperty = DependencyProperty.Register("Icon", typeof(ImageSource), typeof(SystemTrayIcon));
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(SystemTrayIcon));
         /// <summary>
-        /// Registered under the name "MenuItems". The default list in the metadata is shared, so the
-        /// constructor gives each SystemTrayIcon a list of its own.
+        /// The default list in the metadata is shared, so the constructor gives each SystemTrayIcon
+        /// a list of its own.
         /// </summary>
-        public static readonly DependencyProperty FormsContextMenuProperty = DependencyProperty.Register("MenuItems", typeof(List<WinForms.MenuItem>), typeof(SystemTrayIcon), new PropertyMetadata(new List<WinForms.MenuItem>()));		
+        public static readonly DependencyProperty MenuItemsProperty = DependencyProperty.Register("MenuItems", typeof(List<WinForms.MenuItem>), typeof(SystemTrayIcon), new PropertyMetadata(new List<WinForms.MenuItem>()));		
 
 		private WinForms.NotifyIcon _notifyIcon;
 
@@ -133,8 +133,8 @@ namespace Pritara.SimpleHostMonitor.Desktop
 		/// </summary>
         public List<WinForms.MenuItem> MenuItems
 		{
-            get { return (List<WinForms.MenuItem>)GetValue(FormsContextMenuProperty); }
-            set { SetValue(FormsContextMenuProperty, value); }
+            get { return (List<WinForms.MenuItem>)GetValue(MenuItemsProperty); }
+            set { SetValue(MenuItemsProperty, value); }
         }
 
         /// <summary>
