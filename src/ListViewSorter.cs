@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
@@ -76,7 +75,7 @@ namespace Pritara.SimpleHostMonitor.Desktop
             {
                 listViewSortItem.Comparer.SortBy = sortBy;
                 listViewSortItem.Comparer.SortDirection = direction;
-                view.CustomSort = (IComparer)listViewSortItem.Comparer;
+                view.CustomSort = listViewSortItem.Comparer;
                 clickedView.Items.Refresh();
             }                
             else
@@ -114,7 +113,7 @@ namespace Pritara.SimpleHostMonitor.Desktop
             {
                 listViewSortItem.Comparer.SortBy = (listViewSortItem.LastColumnHeaderClicked.Column.DisplayMemberBinding as Binding).Path.Path;
                 listViewSortItem.Comparer.SortDirection = listViewSortItem.LastSortDirection;
-                view.CustomSort = (IComparer)listViewSortItem.Comparer;
+                view.CustomSort = listViewSortItem.Comparer;
                 _lastView.Items.Refresh();
             }
             else
