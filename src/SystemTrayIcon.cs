@@ -239,8 +239,7 @@ namespace Pritara.SimpleHostMonitor.Desktop
 			// The Icon copies the stream's data, so the stream can be closed.
 			using (var iconStream = Application.GetResourceStream(iconUri).Stream)
 			{
-				var drawingIcon = new Icon(iconStream);
-				return drawingIcon;
+				return new Icon(iconStream);
 			}
 		}
 
