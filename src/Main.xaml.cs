@@ -247,7 +247,7 @@ namespace Pritara.SimpleHostMonitor.Desktop
                 return;
             }
             // Stops further ticks before disposing; callbacks already queued can still run.
-            _pingTimer.Change(-1, -1);
+            _pingTimer.Change(Timeout.Infinite, Timeout.Infinite);
             _pingTimer.Dispose();
         }
 
