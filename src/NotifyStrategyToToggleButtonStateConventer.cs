@@ -2,8 +2,6 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 
-using HostInfo = Pritara.SimpleHostMonitor.Desktop.HostInfo;
-
 namespace Pritara.SimpleHostMonitor.Desktop
 {
     /// <summary>
