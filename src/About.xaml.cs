@@ -198,10 +198,10 @@ namespace Pritara.SimpleHostMonitor.Desktop
             object[] attributes = System.Reflection.Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(T), false);
             if (attributes.Length > 0)
             {
-                T titleAttribute = (T) attributes[0];
+                T attribute = (T) attributes[0];
                 // Looked up by name on the attribute's runtime type, e.g. "Title" on
                 // AssemblyTitleAttribute.
-                PropertyInfo propInfo = titleAttribute.GetType().GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance);
+                PropertyInfo propInfo = attribute.GetType().GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance);
                 if (propInfo != null)
                     propertyValue = propInfo.GetValue(attributes[0], null) as string;
             }
